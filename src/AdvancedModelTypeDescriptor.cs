@@ -1,12 +1,10 @@
 namespace Mirenix.Dsl.Extensions.PropertyVisibility
 {
     using System;
-    using System.Collections;
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Linq;
     using System.Reflection;
-    using System.Security.Permissions;
 
     using Microsoft.VisualStudio.Modeling;
     using Microsoft.VisualStudio.Modeling.Design;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Microsoft.VisualStudio.Modeling;
 using Microsoft.VisualStudio.Modeling.Design;
 using System.ComponentModel;
 using System.Linq;
@@ -29,9 +28,9 @@ namespace Mirenix.Dsl.Extensions.PropertyVisibility
             return GetIsValidFromContext(context, value);
         }
 
-        Dictionary<IStandardValueProvider, System.Guid> GetContextInfo(PropertyDescriptor propertyDescriptor)
+        Dictionary<IStandardValueProvider, Guid> GetContextInfo(PropertyDescriptor propertyDescriptor)
         {
-            var prov = new Dictionary<IStandardValueProvider, System.Guid>();
+            var prov = new Dictionary<IStandardValueProvider, Guid>();
             PropertyDescriptor[] descriptors = propertyDescriptor.GetFieldValue("descriptors") as PropertyDescriptor[];
             if (descriptors != null)
             {
@@ -63,9 +62,9 @@ namespace Mirenix.Dsl.Extensions.PropertyVisibility
         /// <summary>
         /// This method retrieves the details of the current context
         /// </summary>
-        Dictionary<IStandardValueProvider, System.Guid> ReflectContextInfo(ITypeDescriptorContext context)
+        Dictionary<IStandardValueProvider, Guid> ReflectContextInfo(ITypeDescriptorContext context)
         {
-            var prov = new Dictionary<IStandardValueProvider, System.Guid>();
+            var prov = new Dictionary<IStandardValueProvider, Guid>();
 
             if (context != null)
             {
@@ -75,7 +74,7 @@ namespace Mirenix.Dsl.Extensions.PropertyVisibility
                 }
                 else
                 {
-                    ElementPropertyDescriptor des = (context.PropertyDescriptor) as ElementPropertyDescriptor;
+                    ElementPropertyDescriptor des = context.PropertyDescriptor as ElementPropertyDescriptor;
                     IStandardValueProvider oProv = des?.GetStandardValueProvider();
                     if (oProv != null)
                     {
@@ -104,7 +103,7 @@ namespace Mirenix.Dsl.Extensions.PropertyVisibility
                 isExclusive = true;
                 foreach (var kvp in oProvider)
                 {
-                    if (kvp.Key == null || kvp.Value.Equals(System.Guid.Empty))
+                    if (kvp.Key == null || kvp.Value.Equals(Guid.Empty))
                     {
                         isExclusive = false;
                     }

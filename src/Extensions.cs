@@ -4,8 +4,6 @@ namespace Mirenix.Dsl.Extensions.PropertyVisibility
     using System.Collections;
     using System.Reflection;
 
-    using DslModeling = Microsoft.VisualStudio.Modeling;
-
     internal static class Extensions
     {
         internal static void ForEach(this IEnumerable enumerable, Action<object> action)
@@ -134,7 +132,7 @@ namespace Mirenix.Dsl.Extensions.PropertyVisibility
             if (SetOperation.Intersection.Equals(current) || SetOperation.Intersection.Equals(operation))
                 return SetOperation.Intersection;
             else
-                return (SetOperation)(((byte)current) & ((byte)operation));
+                return current & operation;
         }
     }
 }

@@ -86,7 +86,7 @@ namespace Mirenix.Dsl.Extensions.PropertyVisibility
         {
             PropertyDescriptorCollection Descriptors = null;
 
-            List<PropertyBehaviorAttribute> colAttributesCache = null; ;
+            List<PropertyBehaviorAttribute> colAttributesCache = null;
             List<PropertyBehaviorAttribute> oBehaviors = null;
 
             DefaultDescriptors = base.GetProperties(attributes);
@@ -288,18 +288,18 @@ namespace Mirenix.Dsl.Extensions.PropertyVisibility
         {
             ElementPropertyDescriptor oDescr = null;
             object[] oAttributes = null;
-            System.Collections.Generic.List<System.Attribute> colFilteredAttribs = null;
+            List<Attribute> colFilteredAttribs = null;
 
             if (displayMode == DisplayMode.Hidden)
             {
                 return oDescr;
             }
 
-            oAttributes = this.ModelElement.GetType().GetProperty(oPropertyInfo.Name, oPropertyInfo.PropertyType).GetCustomAttributes(typeof(System.Attribute), true);
-            colFilteredAttribs = new System.Collections.Generic.List<System.Attribute>();
+            oAttributes = this.ModelElement.GetType().GetProperty(oPropertyInfo.Name, oPropertyInfo.PropertyType).GetCustomAttributes(typeof(Attribute), true);
+            colFilteredAttribs = new List<Attribute>();
             if (oAttributes != null && oAttributes.Length > 0)
             {
-                foreach (System.Attribute oAttribute in oAttributes)
+                foreach (Attribute oAttribute in oAttributes)
                 {
                     if (displayMode == DisplayMode.Default || (!(oAttribute is ReadOnlyAttribute) && !(oAttribute is BrowsableAttribute) && !(displayMode == DisplayMode.ReadOnly && oAttribute is EditorAttribute)))
                     {
@@ -320,14 +320,13 @@ namespace Mirenix.Dsl.Extensions.PropertyVisibility
             oDescr = this.CreatePropertyDescriptor(this.ModelElement, oPropertyInfo, colFilteredAttribs.ToArray());
             colFilteredAttribs.Clear();
             colFilteredAttribs = null;
-            colFilteredAttribs = null;
             return oDescr;
         }
 
         /// <summary>
         ///  Assigns the domain type of the selected element
         /// </summary>
-        protected override System.Type ComponentType
+        protected override Type ComponentType
         {
             get
             {

@@ -5,8 +5,8 @@ namespace Mirenix.Dsl.Extensions.PropertyVisibility
     /// <summary>
     ///  Represents an attribute class which exposes the behavior of a property
     /// </summary>
-    [AttributeUsage(System.AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class PropertyBehaviorAttribute : System.Attribute
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class PropertyBehaviorAttribute : Attribute
     {
         /// <summary>
         ///  The behavior of the property targeted by this attribute
