@@ -97,8 +97,8 @@ public class Product : ModelElement, IPropertyVisibilityDecorator, IRolePlayerVi
             : property.Name == "Price" ? DisplayMode.Hidden
             : property.Name == "Name" ? DisplayMode.ReadOnly : DisplayMode.Default);
 
-    public IDictionary<Guid, DisplayMode> GetRolePlayerVisibilityModes(IEnumerable<Guid> colDomainProperties) =>
-        colDomainProperties.ToDictionary(id => id, id => this.Discontinued ? DisplayMode.ReadOnly : DisplayMode.Default);
+    public IDictionary<Guid, DisplayMode> GetRolePlayerVisibilityModes(IEnumerable<Guid> colDomainRoles) =>
+        colDomainRoles.ToDictionary(id => id, id => this.Discontinued ? DisplayMode.ReadOnly : DisplayMode.Default);
 
     public IList<ModelElement> GetRolePlayerCollection(DomainClassInfo rolePlayer) =>
         this.Store.ElementDirectory.FindElements(rolePlayer, true).OfType<Supplier>().Where(supplier => supplier.Approved).ToList<ModelElement>();

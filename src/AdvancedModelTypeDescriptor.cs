@@ -33,12 +33,12 @@ namespace Mirenix.Dsl.Extensions.PropertyVisibility
             this.DomainRolePlayers = this.ModelElement.GetDomainClass().AllDomainRolesPlayed.ToList();
             this.DomainRolePlayerIDCollection = new List<Guid>();
 
-            bool includeOppositePropeties = IncludeOppositeRolePlayerProperties(this.ModelElement);
+            bool includeOppositeProperties = IncludeOppositeRolePlayerProperties(this.ModelElement);
             DomainRoleInfo oppositeDomainRole;
 
             foreach (DomainRoleInfo domainRole in this.DomainRolePlayers)
             {
-                if(includeOppositePropeties)
+                if(includeOppositeProperties)
                 if(domainRole.Multiplicity == Multiplicity.ZeroOne || domainRole.Multiplicity == Multiplicity.One)
                 {
                     oppositeDomainRole = domainRole.OppositeDomainRole;
@@ -120,11 +120,11 @@ namespace Mirenix.Dsl.Extensions.PropertyVisibility
             {
                 visibilityMap = new Dictionary<Guid, DisplayMode>();
 
-                foreach (Guid domainPropertyID in this.DomainRolePlayerIDCollection)
+                foreach (Guid domainRoleID in this.DomainRolePlayerIDCollection)
                 {
-                    if (!visibilityMap.ContainsKey(domainPropertyID))
+                    if (!visibilityMap.ContainsKey(domainRoleID))
                     {
-                        visibilityMap.Add(domainPropertyID, DisplayMode.Default);
+                        visibilityMap.Add(domainRoleID, DisplayMode.Default);
                     }
                 }
             }

@@ -4,6 +4,6 @@ namespace Mirenix.Dsl.Extensions.PropertyVisibility
     using System.Collections.Generic;
     public interface IRolePlayerVisibilityDecorator
     {
-        IDictionary<Guid, DisplayMode> GetRolePlayerVisibilityModes(IEnumerable<Guid> colDomainProperties);
+        IDictionary<Guid, DisplayMode> GetRolePlayerVisibilityModes(IEnumerable<Guid> colDomainRoles);
     }
 }

@@ -18,7 +18,7 @@ namespace Mirenix.Dsl.Extensions.PropertyVisibility
             ElementTypeDescriptor oType = null;
             if (element == null)
             {
-                throw new ArgumentNullException("standardValueProvider", "The model standardValueProvider instance should not be null");
+                throw new ArgumentNullException("element", "The model element instance should not be null");
             }
 
             if (IsPropertyDecorator(element.GetType()))

@@ -138,7 +138,7 @@ namespace Mirenix.Dsl.Extensions.PropertyVisibility
                     int iReadOnly = 0;
                     int iEditable = 0;
                     int iDefault = 0;
-                    DisplayMode strMode = DisplayMode.Default;
+                    DisplayMode displayMode = DisplayMode.Default;
 
                     for (int iBehavior = 0; iBehavior < oBehaviors.Count; iBehavior++)
                     {
@@ -146,22 +146,22 @@ namespace Mirenix.Dsl.Extensions.PropertyVisibility
                         if (oBehavior != null && oPropertyInfo != null)
                         {
                             // higher priority to hide state
-                            strMode = GetPropertyMode(oBehavior);
-                            if (strMode == DisplayMode.Hidden)
+                            displayMode = GetPropertyMode(oBehavior);
+                            if (displayMode == DisplayMode.Hidden)
                             {
                                 iHidden++;
                                 break;
                             }
 
-                            if (strMode == DisplayMode.ReadOnly)
+                            if (displayMode == DisplayMode.ReadOnly)
                             {
                                 iReadOnly++;
                             }
-                            else if (strMode == DisplayMode.Editable)
+                            else if (displayMode == DisplayMode.Editable)
                             {
                                 iEditable++;
                             }
-                            else if (strMode == DisplayMode.Default)
+                            else if (displayMode == DisplayMode.Default)
                             {
                                 iDefault++;
                             }
@@ -179,7 +179,7 @@ namespace Mirenix.Dsl.Extensions.PropertyVisibility
 
                     if (iHidden > 0)
                     {
-                        strMode = DisplayMode.Hidden;
+                        displayMode = DisplayMode.Hidden;
                         foreach (PropertyBehaviorAttribute oBehavior in oBehaviors)
                         {
                             if (colAttributesCache.Contains(oBehavior))
@@ -190,18 +190,18 @@ namespace Mirenix.Dsl.Extensions.PropertyVisibility
                     }
                     else if (iReadOnly > 0)
                     {
-                        strMode = DisplayMode.ReadOnly;
+                        displayMode = DisplayMode.ReadOnly;
                     }
                     else if (iEditable > 0)
                     {
-                        strMode = DisplayMode.Editable;
+                        displayMode = DisplayMode.Editable;
                     }
                     else
                     {
-                        strMode = DisplayMode.Default;
+                        displayMode = DisplayMode.Default;
                     }
 
-                    if (strMode != DisplayMode.Default)
+                    if (displayMode != DisplayMode.Default)
                     {
                         PropertyDescriptor oDescriptor = DefaultDescriptors.Find(oPropertyInfo.Name, true);
                         if (oDescriptor != null && Descriptors.Contains(oDescriptor))
@@ -209,13 +209,13 @@ namespace Mirenix.Dsl.Extensions.PropertyVisibility
                             Descriptors.Remove(oDescriptor);
                         }
 
-                        oDescriptor = CreateDescriptor(oPropertyInfo, strMode);
+                        oDescriptor = CreateDescriptor(oPropertyInfo, displayMode);
                         if (oDescriptor != null)
                             Descriptors.Add(oDescriptor);
                     }
 
                     iHidden = iReadOnly = iEditable = iDefault = 0;
-                    strMode = DisplayMode.Editable;
+                    displayMode = DisplayMode.Editable;
                     oBehaviors.Clear();
                 }
                 oPropertyInfo = null;
@@ -239,7 +239,7 @@ namespace Mirenix.Dsl.Extensions.PropertyVisibility
 
         DisplayMode GetPropertyMode(PropertyBehaviorAttribute oBehavior)
         {
-            DisplayMode strMode = DisplayMode.Default;
+            DisplayMode displayMode = DisplayMode.Default;
             int iHidden = 0;
             int iReadOnly = 0;
             int iEditable = 0;
@@ -267,18 +267,18 @@ namespace Mirenix.Dsl.Extensions.PropertyVisibility
 
             if (iHidden > 0)
             {
-                strMode = DisplayMode.Hidden;
+                displayMode = DisplayMode.Hidden;
             }
             else if (iReadOnly > 0)
             {
-                strMode = DisplayMode.ReadOnly;
+                displayMode = DisplayMode.ReadOnly;
             }
             else if (iEditable > 0)
             {
-                strMode = DisplayMode.Editable;
+                displayMode = DisplayMode.Editable;
             }
 
-            return strMode;
+            return displayMode;
         }
 
         /// <summary>

@@ -86,10 +86,10 @@ namespace Mirenix.Dsl.Extensions.PropertyVisibility.Tests
         public IDictionary<Guid, DisplayMode> GetPropertyVisibilityModes(IEnumerable<Guid> colDomainProperties) =>
             colDomainProperties.ToDictionary(id => id, id => this.PropertyModes.GetValueOrDefault(id));
 
-        public IDictionary<Guid, DisplayMode> GetRolePlayerVisibilityModes(IEnumerable<Guid> colDomainProperties)
+        public IDictionary<Guid, DisplayMode> GetRolePlayerVisibilityModes(IEnumerable<Guid> colDomainRoles)
         {
-            this.RoleIdsAsked.AddRange(colDomainProperties);
-            return colDomainProperties.ToDictionary(id => id, id => this.RoleModes.GetValueOrDefault(id));
+            this.RoleIdsAsked.AddRange(colDomainRoles);
+            return colDomainRoles.ToDictionary(id => id, id => this.RoleModes.GetValueOrDefault(id));
         }
     }
 
