@@ -19,21 +19,21 @@ Product milk = new Product(store) { Name = "Milk", Kind = "drink", Price = 1.2m 
 new CatalogHasProducts(store) { Catalog = catalog, Product = apples, Shelf = 4 };
 new ProductHasSupplier(store) { Product = apples, Supplier = farm };
 
-Console.WriteLine($"Job 2, Dairy not approved:    {Shown(dairy)}");
+Console.WriteLine($"Dairy not approved:         {Shown(dairy)}");
 dairy.Approved = true;
-Console.WriteLine($"Job 2, Dairy approved:        {Shown(dairy)}");
-Console.WriteLine($"Jobs 3, 4, 6, Apples on sale: {Shown(apples)}; Shelf = {TypeDescriptor.GetProperties(apples)["Shelf"].GetValue(apples)}");
+Console.WriteLine($"Dairy approved:             {Shown(dairy)}");
+Console.WriteLine($"Apples on sale:             {Shown(apples)}; Shelf = {TypeDescriptor.GetProperties(apples)["Shelf"].GetValue(apples)}");
 apples.Discontinued = true;
-Console.WriteLine($"Jobs 3, 4, 6, discontinued:   {Shown(apples)}");
+Console.WriteLine($"Apples discontinued:        {Shown(apples)}");
 farm.Approved = false;
 var supplier = (RolePlayerPropertyDescriptor)TypeDescriptor.GetProperties(milk)["Supplier"];
-Console.WriteLine($"Job 5, Milk's suppliers:      {string.Join(", ", supplier.ElementList.Cast<Supplier>().Select(s => s.Name))}");
+Console.WriteLine($"Milk's supplier candidates: {string.Join(", ", supplier.ElementList.Cast<Supplier>().Select(s => s.Name))}");
 
 PropertyDescriptor applesUnit = TypeDescriptor.GetProperties(apples)["Unit"];
 PropertyDescriptor milkUnit = TypeDescriptor.GetProperties(milk)["Unit"];
-Console.WriteLine($"Job 7, units of Apples:       {Units(new GridRow(apples, applesUnit))}");
+Console.WriteLine($"Units of Apples:            {Units(new GridRow(apples, applesUnit))}");
 MergedRowDescriptor merged = new MergedRowDescriptor(new[] { applesUnit, milkUnit });
-Console.WriteLine($"Job 8, units of both:         {Units(new GridRow(new object[] { apples, milk }, merged))}");
+Console.WriteLine($"Units of Apples and Milk:   {Units(new GridRow(new object[] { apples, milk }, merged))}");
 
 static string Shown(object element) => string.Join(", ", TypeDescriptor.GetProperties(element).Cast<PropertyDescriptor>()
     .Select(property => property.Name + (property.IsReadOnly ? " (read-only)" : "")));
